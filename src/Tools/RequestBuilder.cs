@@ -75,10 +75,10 @@ namespace ApiSamples.Tools
                                       .AddSpan(request.RequestUri.ToString(), "urlu"),
           "left50");
 
-        form.HtmlBuilder.AddSpoiler("Headers", request.Headers.ToString(), contentStyle: "left50");
+        form.HtmlBuilder.AddSpoiler("Headers", request.Headers.ToString(), classes: "left50");
         if (!string.IsNullOrWhiteSpace(contentJson))
-          form.HtmlBuilder.AddSpoiler("Content", contentJson.Replace("  ", "    "), defaultOpen: true,
-            contentStyle: "left50");
+          form.HtmlBuilder.AddSpoiler("Content", contentJson.Replace("  ", "    "), open: true,
+            classes: "left50");
         form.HtmlBuilder.Update("Waiting response...");
       }
 
@@ -195,7 +195,7 @@ namespace ApiSamples.Tools
       return this;
     }
 
-    public ResponseReader Send(Form_BaseDemo form = null, bool logContent = true, bool responseContentOpen = true, bool clearLog = false)
+    public ResponseReader Send(Form_BaseDemo form = null, bool performLog = true, bool responseContentOpen = true, bool clearLog = false)
     {
       while (true)
       {
@@ -204,8 +204,8 @@ namespace ApiSamples.Tools
           var request = factory();
           initializers.ForEach(i => i(request));
 
-          // size not set.
-          if (request.ContentLength < 0) request.ContentLength = 0;
+          // size not set; a request with content is already started, so its length stays as is.
+          if (contentJson == null && request.ContentLength < 0) request.ContentLength = 0;
 
           // First throws when no form is open.
           var visibleForm = Application.OpenForms.OfType<Form_BaseDemo>().FirstOrDefault(i => i.Visible) ?? Application.OpenForms.OfType<Form>().First();
@@ -238,8 +238,8 @@ namespace ApiSamples.Tools
 
           var webEx = ex as WebException;
           if (webEx == null) throw;
-          // Timeouts and connection failures are rethrown; only HTTP status errors are handled.
-          if (webEx.Status != WebExceptionStatus.ProtocolError) throw;
+          // Timeouts and connection failures are rethrown unwrapped; only HTTP status errors are handled.
+          if (webEx.Status != WebExceptionStatus.ProtocolError) throw webEx;
 
           var httpResponse = (HttpWebResponse)webEx.Response;
           if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
@@ -253,7 +253,7 @@ namespace ApiSamples.Tools
             }
           }
           // Listed codes are returned as a normal response instead of throwing.
-          if (!validCodes.Contains(httpResponse.StatusCode)) throw;
+          if (!validCodes.Contains(httpResponse.StatusCode)) throw webEx;
           return new ResponseReader(httpResponse);
         }
         finally
