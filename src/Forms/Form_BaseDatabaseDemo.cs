@@ -47,7 +47,8 @@ namespace ApiSamples.Forms
           {            
             RequestBuilder.Create(WebMethod.PUT, "api/databases/{0}/auth", DatabaseInfo.Id)
                           .SetContent(new { login = AuthInfo.UserName, passwordHash = AuthInfo.Password })
-                          .Send(performLog: false);
+                          .Send(performLog: false)
+                          .Response.Close(); // unread, so closed to free its connection for the next requests
           }
           catch (WebException )
           {

@@ -33,13 +33,14 @@ namespace ApiSamples.Tools
       validCodes = new HttpStatusCode[0];
       // Reassigning the captured urlStr means a retry sees the already escaped string, which no
       // longer contains these characters. It is therefore escaped only once, e.g. "a b" becomes
-      // "a%20b".
+      // "a%20b". Brackets are escaped by hand: EscapeUriString leaves them (RFC 3986), and a
+      // relative string with brackets is not well formed.
       factory = () =>
       {
         // WebRequest.Create(url) не проходит дублирование сепараторов, заэнкоженных символов '%'
         // (типа в ISO даты %20 пробелы)
 
-        if ("[{} ]".Any(i => urlStr.Contains(i))) urlStr = Uri.EscapeUriString(urlStr);
+        if ("[{} ]".Any(i => urlStr.Contains(i))) urlStr = Uri.EscapeUriString(urlStr).Replace("[", "%5B").Replace("]", "%5D");
         
         Uri url;
         // Relative paths such as "api/databases" are resolved against

@@ -27,7 +27,8 @@ namespace ApiServer
     {
       var match = DurationRegex.Match(text ?? "");
       if (!match.Success) return null;
-      return new JObject { ["Value"] = double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture), ["Kind"] = match.Groups[2].Value.ToLowerInvariant() };
+      var value = double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture);
+      return new JObject { ["Value"] = value % 1 == 0 ? (JToken)(long)value : value, ["Kind"] = match.Groups[2].Value.ToLowerInvariant() };
     }
 
     /// <summary>A duration ({Value, Kind} or "@D..") or a plain number of hours, in hours.</summary>

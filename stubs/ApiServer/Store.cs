@@ -143,6 +143,7 @@ namespace ApiServer
     private static void SeedDemo(Database db)
     {
       var admin = db.User("admin");
+      db.Add("users", new JObject { ["login"] = "manager", ["passwordhash"] = "manager", ["City"] = "City 1" });
       var now = DateTime.Now;
       var seed = new[]
       {
