@@ -259,9 +259,13 @@ namespace ApiServer
     public static List<JObject> Rows(IEnumerable<Record> records, List<Field> fields)
     {
       var plain = fields.Where(i => i.Aggregate == null).ToList();
-      var groups = fields.Any(i => i.Aggregate != null)
-        ? records.GroupBy(r => string.Join("\n", plain.Select(f => f.Value(r)?.ToString(Formatting.None)))).Select(g => g.ToList())
-        : records.Select(r => new List<Record> { r });
+      var aggregated = fields.Any(i => i.Aggregate != null);
+      var groups = aggregated
+        ? records.GroupBy(r => string.Join("\n", plain.Select(f => f.Value(r)?.ToString(Formatting.None)))).Select(g => g.ToList()).ToList()
+        : records.Select(r => new List<Record> { r }).ToList();
+      // Aggregates alone give one row even over no records, e.g. a count of 0.
+      if (aggregated && plain.Count == 0 && groups.Count == 0)
+        groups.Add(new List<Record>());
       IEnumerable<JObject> rows = groups.Select(group =>
       {
         var row = new JObject();
