@@ -190,7 +190,7 @@ namespace ApiSamples.Tests
       return true;
     }
 
-    private static IEnumerable<Control> Descendants(Control control)
+    public static IEnumerable<Control> Descendants(Control control)
     {
       return control.Controls.Cast<Control>().SelectMany(i => new[] { i }.Concat(Descendants(i)));
     }
