@@ -24,7 +24,7 @@ namespace ApiSamples.Tests
     {
       Ui.Run(() =>
       {
-        Func<int> copies = () => Ui.Db("Demo").List("task").Count(i => i.Title.StartsWith("Duplicated task "));
+        Func<int> copies = () => Ui.Db("Demo").List("task").Count(i => (i.Title ?? "").StartsWith("Duplicated task "));
         var counts = new int[3];
         string question = null;
         var ui = Choose(Choose(new Ui().DemoDatabase(), "Yes", q => question = q), "No");
