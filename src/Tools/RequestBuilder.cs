@@ -205,7 +205,8 @@ namespace ApiSamples.Tools
           var request = factory();
           initializers.ForEach(i => i(request));
 
-          // size not set; a request with content is already started, so its length stays as is.
+          // size not set. Under Mono a request whose content is written still reads -1 and is
+          // already started (setting the length throws), so only a request without content gets 0.
           if (contentJson == null && request.ContentLength < 0) request.ContentLength = 0;
 
           // First throws when no form is open.

@@ -211,8 +211,10 @@ namespace ApiServer
     private void Authorize(Call call, Database db)
     {
       call.Session = CookieSession(call);
-      if (call.Session == null && (BasicUser(call, db) ?? BasicUser(call, Store.System)) is Record user)
+      if (call.Session == null && BasicUser(call, db) is Record user)
         call.Session = new Session { Db = db, User = user };
+      else if (call.Session == null && BasicUser(call, Store.System) is Record systemUser)
+        call.Session = new Session { Db = Store.System, User = systemUser };
       if (call.Session == null) throw new ApiError(401, "Authentication required");
     }
 
@@ -291,7 +293,7 @@ namespace ApiServer
       return new JObject { ["Id"] = id, ["Url"] = url };
     }
 
-    private static JObject Entity(Call call, Database db, Record stored, Record record)
+    private static JObject Entity(Database db, Record stored, Record record)
     {
       var item = Item(record);
       item["Code"] = stored.Code;
@@ -339,7 +341,8 @@ namespace ApiServer
       if (rest.Length == 0) throw NotFound();
       var type = rest[0];
       var url = string.Format("api/databases/{0}/entities/{1}", db.Id, type);
-      var records = db.List(type).Where(i => !i.IsNew).ToList();
+      var all = db.Entities.TryGetValue(type, out var list) ? list : new List<Record>();
+      var records = all.Where(i => !i.IsNew).ToList();
       if (rest.Length == 1 && call.Method == "GET") return ItemList(call, db, records);
       if (rest.Length == 1 && call.Method == "POST")
       {
@@ -355,7 +358,7 @@ namespace ApiServer
         return ObjectId(created.Id, url + "/" + created.Id + "/edit");
       }
       if (!Guid.TryParse(rest[1], out var recordId)) throw NotFound();
-      var stored = db.List(type).FirstOrDefault(i => i.Id == recordId) ?? throw NotFound();
+      var stored = all.FirstOrDefault(i => i.Id == recordId) ?? throw NotFound();
       url += "/" + stored.Id;
       rest = rest.Skip(2).ToArray();
       var edit = rest.Length > 0 && rest[0].Equals("edit", StringComparison.OrdinalIgnoreCase);
@@ -367,7 +370,7 @@ namespace ApiServer
       if (rest.Length == 0)
         switch (call.Method)
         {
-          case "GET": return Entity(call, db, stored, stored);
+          case "GET": return Entity(db, stored, stored);
           case "PUT":
             var values = Values(call.Body);
             Merge(stored, values);
@@ -429,7 +432,7 @@ namespace ApiServer
         return ObjectId(stored.Id, url);
       }
       var copy = stored.Copy ?? throw new ApiError(400, "The entity is not in edit mode");
-      if (rest.Length == 0 && call.Method == "GET") return Entity(call, db, stored, copy);
+      if (rest.Length == 0 && call.Method == "GET") return Entity(db, stored, copy);
       if (rest.Length == 0 && call.Method == "PUT")
       {
         Merge(copy, Values(call.Body));
