@@ -444,8 +444,6 @@ namespace ApiServer
         var changes = new JObject(copy.Props.Properties().Where(i => !JToken.DeepEquals(i.Value, stored.Get(i.Name))).Select(i => new JProperty(i.Name, i.Value)));
         stored.Props = copy.Props;
         stored.Children = copy.Children;
-        if (stored.IsNew && Query.IsNull(stored.Get("owner")) && CurrentUser(call, db) is Record user)
-          stored.Set("Owner", user.Id);
         stored.IsNew = false;
         stored.Copy = null;
         stored.EditingUser = null;
