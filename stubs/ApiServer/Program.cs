@@ -395,9 +395,10 @@ namespace ApiServer
       if (rest.Length == 1 && call.Method == "POST")
       {
         var child = new Record { Type = rest[0].ToLowerInvariant() };
-        Merge(child, Values(call.Body));
+        var values = Values(call.Body);
+        Merge(child, values);
         children.Add(child);
-        Changed(call, db, stored, record, Values(call.Body));
+        Changed(call, db, stored, record, values);
         return ObjectId(child.Id, url + "/" + child.Id);
       }
       if (rest.Length == 2 && call.Method == "DELETE" && Guid.TryParse(rest[1], out var childId))

@@ -166,10 +166,10 @@ namespace ApiServer
     public static Tuple<DateTime, DateTime> Period(string kind, DateTime now)
     {
       var today = now.Date;
-      var week = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
-      var month = new DateTime(today.Year, today.Month, 1);
-      var quarter = month.AddMonths(-((today.Month - 1) % 3));
-      var year = new DateTime(today.Year, 1, 1);
+      var week = PeriodStart(today, "week");
+      var month = PeriodStart(today, "month");
+      var quarter = PeriodStart(today, "quarter");
+      var year = PeriodStart(today, "year");
       var hours = Regex.Match(kind, @"^(Last|Next)(\d+)h$", RegexOptions.IgnoreCase);
       if (hours.Success)
       {
