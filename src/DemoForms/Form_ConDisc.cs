@@ -72,12 +72,14 @@ namespace ApiSamples.DemoForms
 
     private void button_MetadataEntities_Click()
     {
+      if (DatabaseInfo == null) return;
       RequestBuilder.Create(string.Format("api/databases/{0}/metadata/entities", DatabaseInfo.Id))
                     .Send(this);
     }
 
     public void button_MetadataEnums_Click()
     {
+      if (DatabaseInfo == null) return;
       RequestBuilder.Create(string.Format("api/databases/{0}/metadata/enums?all", DatabaseInfo.Id))
                     .Send(this);
     }

@@ -166,8 +166,9 @@ namespace ApiSamples.DemoForms
             RequestBuilder
                 .Create(WebMethod.DELETE, taskId.Url)
                 .Send(this, true, true, false);
-            // Cleared only after the DELETE returns; assignmentId is kept.
+            // Cleared only after the DELETE returns; the task's assignment went with it.
             this.taskId = null;
+            this.assignmentId = null;
         }
 
         protected override void Dispose(bool disposing)

@@ -116,6 +116,7 @@ namespace ApiSamples.DemoForms
                 .Send(this);
 
             editMode = true;
+            edited = false;
         }
 
         /// <summary>

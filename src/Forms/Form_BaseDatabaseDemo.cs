@@ -4,6 +4,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
 using System.Net;
+using System.Web;
 using System.Windows.Forms;
 
 namespace ApiSamples.Forms
@@ -85,11 +86,11 @@ namespace ApiSamples.Forms
     /// <summary>
     /// Looks the entity up by name first and creates it only when none is found, so repeated runs
     /// reuse the same record. Single quotes are doubled for the filter, e.g. O'Neil becomes
-    /// O''Neil.
+    /// O''Neil, and the filter is URL-encoded, so braces, ampersands, hashes and pluses stay in it.
     /// </summary>
     protected Tuple<Guid, string> CreateEntityByName(string entity, string nameProperty, string name, object content = null)
     {
-      var url = "api/databases/{0}/entities/{1}/query?fields=id" + string.Format("&filter=[{0}] like '{1}'", nameProperty, (name ?? "").Replace("'", "''"));
+      var url = "api/databases/{0}/entities/{1}/query?fields=id&filter=" + HttpUtility.UrlEncode(string.Format("[{0}] like '{1}'", nameProperty, (name ?? "").Replace("'", "''")));
 
       var id = RequestBuilder.Create(url, DatabaseInfo.Id, entity)
                              .Send(performLog: false)

@@ -34,18 +34,19 @@ namespace ApiSamples.Forms
 
     public static DatabaseInfo SelectDatabase(bool includeSystem = false)
     {
-      var form = new SelectDatabaseForm();
-      // Databases with this id are left out of the list unless includeSystem is true.
-      var systemDatabaseId = new Guid("00000000-0000-0000-0000-000000000001");
-      var dbInfos = RequestBuilder.Create(WebMethod.GET, "api/databases").Send().GetAs<DatabaseInfo[]>();
-      var ar = dbInfos
-        .Where(i => includeSystem || i.Id != systemDatabaseId)
-        .ToArray();
-      form.listBox1.Items.AddRange(ar);
-      // Cancel, Escape, or OK with nothing selected all return null.
-      if (form.ShowDialog() != DialogResult.OK || form.listBox1.SelectedItem == null) return null;
-      return (DatabaseInfo)form.listBox1.SelectedItem;
-
+      using (var form = new SelectDatabaseForm())
+      {
+        // Databases with this id are left out of the list unless includeSystem is true.
+        var systemDatabaseId = new Guid("00000000-0000-0000-0000-000000000001");
+        var dbInfos = RequestBuilder.Create(WebMethod.GET, "api/databases").Send().GetAs<DatabaseInfo[]>();
+        var ar = dbInfos
+          .Where(i => includeSystem || i.Id != systemDatabaseId)
+          .ToArray();
+        form.listBox1.Items.AddRange(ar);
+        // Cancel, Escape, or OK with nothing selected all return null.
+        if (form.ShowDialog() != DialogResult.OK || form.listBox1.SelectedItem == null) return null;
+        return (DatabaseInfo)form.listBox1.SelectedItem;
+      }
     }
     private void listBox1_MouseDoubleClick(object sender, MouseEventArgs e)
     {

@@ -90,9 +90,11 @@ namespace ApiSamples.Forms
                 {
                     // The button Tag must hold a Form type with a public parameterless
                     // constructor, or CreateInstance or the cast throws and the error box appears.
-                    Form form = (Form) Activator.CreateInstance((Type) button.Tag);
-                    form.Text = button.Text;
-                    form.ShowDialog();
+                    using (Form form = (Form) Activator.CreateInstance((Type) button.Tag))
+                    {
+                        form.Text = button.Text;
+                        form.ShowDialog();
+                    }
                 }
                 catch (OperationCanceledException)
                 {

@@ -31,7 +31,7 @@ namespace ApiSamples.Tools
 							this.innerText = '* [[CAPTION]]';
 						}"">* [[CAPTION]]</div>
 				<div class=""spoilcontent1"" style=""display:[[OPEN]]"" id=""[[ID]]"">
-					<pre style=""spoilcontent2"">[[CONTENT]]</pre>
+					<pre class=""spoilcontent2"">[[CONTENT]]</pre>
 				</div>
 			</div>
 ";

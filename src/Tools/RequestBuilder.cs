@@ -250,6 +250,7 @@ namespace ApiSamples.Tools
             // repeats on each 401 until no credentials are given.
             if (SetupAuth())
             {
+              httpResponse.Close(); // frees its connection for the retry
               if (form != null) form.HtmlBuilder.Clear();
               continue;
             }

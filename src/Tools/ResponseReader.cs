@@ -58,8 +58,9 @@ namespace ApiSamples.Tools
             {
                 using (var stream = Response.GetResponseStream())
                 {
-                    var encoding = Response.ContentEncoding;
-                    // Falls back to UTF-8 when the response names no content encoding.
+                    // The charset is the one Content-Type names (Content-Encoding names a compression).
+                    var encoding = Response.ContentType.IndexOf("charset=", StringComparison.OrdinalIgnoreCase) < 0 ? null : Response.CharacterSet;
+                    // Falls back to UTF-8 when the response names no charset.
                     var encoder = String.IsNullOrWhiteSpace(encoding) ? Encoding.UTF8 : Encoding.GetEncoding(encoding);
 
                     jsonText = new StreamReader(stream, encoder).ReadToEnd();

@@ -40,6 +40,19 @@ namespace ApiSamples.Tests
     }
 
     [Fact]
+    public void CancellingTheDatabaseChoiceSkipsTheMetadataRequestAndAsksAgain()
+    {
+      Ui.Run(() =>
+      {
+        var ui = new Ui().SignIn().Answer<SelectDatabaseForm>(f => f.DialogResult = DialogResult.Cancel).Database();
+        ui.Sample(Title, "Open a new session", "Get the list of entities' names", "Get the list of entities' names");
+        Assert.Empty(ui.Messages);
+        Assert.DoesNotContain("metadata/entities", ui.Logs[1]);
+        Assert.Contains("\"notifications\"", ui.Logs[2]);
+      });
+    }
+
+    [Fact]
     public void AWrongPasswordIsRefusedAndAskedAgain()
     {
       Ui.Run(() =>

@@ -111,7 +111,7 @@ namespace ApiSamples.Tests
     /// <summary>The items of the last ObjectList answer in a log, each as compact JSON.</summary>
     public static string[] Rows(string log)
     {
-      const string pre = "<pre style=\"spoilcontent2\">";
+      const string pre = "<pre class=\"spoilcontent2\">";
       var content = log.Substring(log.LastIndexOf(pre) + pre.Length);
       content = content.Substring(0, content.IndexOf("</pre>"));
       return Newtonsoft.Json.Linq.JObject.Parse(content)["Items"].Select(i => i.ToString(Newtonsoft.Json.Formatting.None)).ToArray();

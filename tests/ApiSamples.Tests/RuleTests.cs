@@ -15,12 +15,12 @@ namespace ApiSamples.Tests
     {
       public Tuple<Guid, string> First, Second;
 
-      public Probe()
+      public Probe(string name)
       {
         AddButton("Create twice", null, () =>
         {
-          First = CreateEntityByName("users", "login", "O'Neil");
-          Second = CreateEntityByName("users", "login", "O'Neil");
+          First = CreateEntityByName("users", "login", name);
+          Second = CreateEntityByName("users", "login", name);
         });
       }
 
@@ -48,15 +48,20 @@ namespace ApiSamples.Tests
     }
 
     [Fact]
-    public void CreateEntityByNameReusesTheRecordFoundByANameWithAQuote()
+    public void CreateEntityByNameReusesTheRecordFoundByANameWithAQuoteOrUrlCharacters()
     {
       Ui.Run(() =>
       {
-        var probe = new Probe();
-        new Ui().DemoDatabase().Drive(() => probe.ShowDialog(), "Create twice");
-        Assert.Equal(probe.First, probe.Second);
-        Assert.Equal("O'Neil", probe.First.Item2);
-        Assert.Equal(probe.First.Item1, Assert.Single(Ui.Db("Demo").List("users"), i => (string)i.Get("login") == "O'Neil").Id);
+        foreach (var name in new[] { "O'Neil", "R&D #1 + {x}" })
+        {
+          var probe = new Probe(name);
+          var ui = new Ui().DemoDatabase();
+          ui.Drive(() => probe.ShowDialog(), "Create twice");
+          Assert.Empty(ui.Messages);
+          Assert.Equal(probe.First, probe.Second);
+          Assert.Equal(name, probe.First.Item2);
+          Assert.Equal(probe.First.Item1, Assert.Single(Ui.Db("Demo").List("users"), i => (string)i.Get("login") == name).Id);
+        }
       });
     }
 
