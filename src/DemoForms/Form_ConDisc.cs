@@ -54,7 +54,7 @@ namespace ApiSamples.DemoForms
       RequestBuilder.Create(WebMethod.DELETE, "api/session")
                     .Send(this);
 
-      RequestBuilder.ResetCoockies();
+      RequestBuilder.ResetCookies();
     }
 
     private void button_GetInfo_Click()

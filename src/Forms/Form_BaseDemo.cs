@@ -111,7 +111,7 @@ namespace ApiSamples.Forms
     /// The session counts as open only while the shared cookie string holds a "sid=" cookie;
     /// clearing the cookies makes this false.
     /// </summary>
-    protected bool IsSessionOpen { get { return RequestBuilder.Сoockies.Contains("sid="); } }
+    protected bool IsSessionOpen { get { return RequestBuilder.Cookies.Contains("sid="); } }
     
 
     protected static JObject ObjectItemValues(string url, params string[] properties)

@@ -50,8 +50,8 @@ namespace ApiSamples.Tools
         else
           url = new Uri(urlStr);
         var request = (HttpWebRequest)WebRequest.Create(url);
-        // One static container shares cookies across all requests until ResetCoockies replaces it.
-        request.CookieContainer = coockies;
+        // One static container shares cookies across all requests until ResetCookies replaces it.
+        request.CookieContainer = cookies;
         request.Accept = "text/json";
         // Only deflate is requested, matching AutomaticDecompression below.
         request.Headers[HttpRequestHeader.AcceptEncoding] = "deflate";
@@ -109,10 +109,10 @@ namespace ApiSamples.Tools
       return result;
     }
 
-    private static void UpdateCoockiesString()
+    private static void UpdateCookiesString()
     {
-      // Snapshot of cookies for the base address, exposed through Сoockies.
-      coockiesString = coockies.GetCookieHeader(new Uri(Settings.Default.BaseAddress));
+      // Snapshot of cookies for the base address, exposed through Cookies.
+      cookiesString = cookies.GetCookieHeader(new Uri(Settings.Default.BaseAddress));
     }
     private bool SetupAuth()
     {
@@ -148,16 +148,16 @@ namespace ApiSamples.Tools
       return new RequestBuilder(string.Format(url, args), method);
     }
 
-    static CookieContainer coockies = new CookieContainer();
+    static CookieContainer cookies = new CookieContainer();
     
-    public static void ResetCoockies()
+    public static void ResetCookies()
     {
-      coockies = new CookieContainer();
-      coockiesString = null;
+      cookies = new CookieContainer();
+      cookiesString = null;
     }
 
-    static string coockiesString = null;
-    public static string Сoockies { get { return coockiesString ?? ""; } }
+    static string cookiesString = null;
+    public static string Cookies { get { return cookiesString ?? ""; } }
     public RequestBuilder SetContent(object content)
     {
       // Null content leaves the request without a body.
@@ -262,7 +262,7 @@ namespace ApiSamples.Tools
         finally
         {
           // Runs after every attempt, failed ones included.
-          UpdateCoockiesString();
+          UpdateCookiesString();
         }
       }
     }

@@ -37,7 +37,7 @@ namespace ApiSamples.Tools
 
                 var cls = "left50";
                 form.HtmlBuilder.AddSpoiler("Headers", Response.Headers.ToString(), classes: cls);
-                form.HtmlBuilder.AddSpoiler("Cookies", RequestBuilder.Сoockies, classes: cls);
+                form.HtmlBuilder.AddSpoiler("Cookies", RequestBuilder.Cookies, classes: cls);
 
                 if (Response.ContentType.ToLowerInvariant().Contains("json"))
                     form.HtmlBuilder.AddSpoiler("Content", GetAsJson().Replace("  ", "    "), responseContentOpen,

@@ -21,7 +21,7 @@ namespace ApiSamples.Tests
         var sid = Guid.Empty;
         var ui = new Ui().SignIn().Database();
         ui.Sample(Title, "Open a new session",
-          (Action<Form_BaseDemo>)(f => sid = Guid.Parse(RequestBuilder.Сoockies.Substring(4))),
+          (Action<Form_BaseDemo>)(f => sid = Guid.Parse(RequestBuilder.Cookies.Substring(4))),
           "Get the details of the given session", "Get the list of all databases",
           "Get the list of entities' names", "Get the list of all enums and their details", "Close the given session");
 
@@ -35,7 +35,7 @@ namespace ApiSamples.Tests
         Assert.Contains("\"Title\": \"InProgress\"", ui.Logs[4]);
         Assert.Contains("Response: 200", ui.Logs[5]);
         Assert.False(Ui.Server.Store.Sessions.ContainsKey(sid));
-        Assert.Equal("", RequestBuilder.Сoockies);
+        Assert.Equal("", RequestBuilder.Cookies);
       });
     }
 
@@ -60,7 +60,7 @@ namespace ApiSamples.Tests
         var ui = new Ui().SignIn("admin", "wrong").SignIn();
         ui.Sample(Title, "Open a new session");
         Assert.Empty(ui.Messages);
-        Assert.StartsWith("sid=", RequestBuilder.Сoockies);
+        Assert.StartsWith("sid=", RequestBuilder.Cookies);
       });
     }
 
@@ -76,7 +76,7 @@ namespace ApiSamples.Tests
         Assert.Contains("(401) Unauthorized.\r\nContent:\r\n{", ui.Logs[0]);
         Assert.Contains("\"Message\": \"Authentication required\"", ui.Logs[0]);
         Assert.Equal(sessions, Ui.Server.Store.Sessions.Count);
-        Assert.Equal("", RequestBuilder.Сoockies);
+        Assert.Equal("", RequestBuilder.Cookies);
       });
     }
 

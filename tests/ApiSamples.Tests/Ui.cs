@@ -51,7 +51,7 @@ namespace ApiSamples.Tests
       {
         try
         {
-          RequestBuilder.ResetCoockies();
+          RequestBuilder.ResetCookies();
           RequestBuilder.AuthenticateInfoHandler = null;
           action();
         }
