@@ -35,10 +35,10 @@ namespace ApiSamples.DemoForms
             InitializeComponent();
 
             AddButton("Duplicate tasks",
-                i => i.Enabled = true, button_button_DuplicateTasks_Click_Click);
+                i => i.Enabled = true, button_DuplicateTasks_Click);
         }
         
-        private void button_button_DuplicateTasks_Click_Click()
+        private void button_DuplicateTasks_Click()
         {
             // Прежде чем запускать задание, подготовьте в зависимости от задания все необходимые его параметры
             var content = new {values = new {dueDate = "@d5d", startDate = DateTime.Now.Date.AddDays(10)}};
