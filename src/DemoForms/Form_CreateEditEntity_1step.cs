@@ -24,7 +24,6 @@ namespace ApiSamples.DemoForms
         private System.ComponentModel.IContainer components = null;
 
         public Form_CreateEditEntity_1step()
-            : base()
         {
             InitializeComponent();
 
@@ -46,7 +45,7 @@ namespace ApiSamples.DemoForms
             this.taskId = RequestBuilder
                 .Create(WebMethod.POST, "api/databases/{0}/entities/task", DatabaseInfo.Id)
                 .SetContent(new { Properties = new { Name = "This task is created via API", Duedate = DateTimeOffset.Now.Date.AddDays(10) } })
-                .Send(this, true, true, false)
+                .Send(this)
                 .GetAs<ObjectId>();
         }
 
@@ -55,20 +54,20 @@ namespace ApiSamples.DemoForms
             HtmlBuilder.AddH("Get task data:", 4);
             var task = RequestBuilder
                 .Create(taskId.Url)
-                .Send(this, true, true, false)
+                .Send(this)
                 .GetAs<Entity<JObject>>();
 
             HtmlBuilder.AddH("Get task assignments data", 4, "mtop20");
             var assignmentdata = RequestBuilder
                 .Create(taskId.Url+ "/assignments")
-                .Send(this, true, true, false)
+                .Send(this)
                 .GetAsJson();
         }
         void button_GetEntityHistory_Click()
         {
             var history = RequestBuilder
                 .Create(taskId.Url + "/history")
-                .Send(this, true, true, false);
+                .Send(this);
         }
 
         void button_EditGeneral_Click()
@@ -76,7 +75,7 @@ namespace ApiSamples.DemoForms
             RequestBuilder
                 .Create(WebMethod.PUT, taskId.Url)
                 .SetContent(new { Properties = new { Name = "This task is created via API (new name)", TaskState = "Allalio.Tm.Shared.TmTaskStates.InProgress" } })
-                .Send(this, true, true, false);
+                .Send(this);
         }
 
         /// <summary>
@@ -84,11 +83,11 @@ namespace ApiSamples.DemoForms
         /// </summary>
         void button_AddAssignment_Click()
         {
-            var UserId = CreateUser(1).Item1;
+            var userId = CreateUser(1).Item1;
             this.assignmentId = RequestBuilder
                 .Create(WebMethod.POST, taskId.Url + "/assignments")
-                .SetContent(new { Properties = new { Owner = UserId } })
-                .Send(this, true, true, false)
+                .SetContent(new { Properties = new { Owner = userId } })
+                .Send(this)
                 .GetAs<ObjectId>();
         }
 
@@ -96,7 +95,7 @@ namespace ApiSamples.DemoForms
         {
             RequestBuilder
                 .Create(WebMethod.DELETE, assignmentId.Url)
-                .Send(this, true, true, false);
+                .Send(this);
             // Cleared after the DELETE so the Add button comes back; if the request throws, the id
             // is kept.
             this.assignmentId = null;
@@ -112,14 +111,14 @@ namespace ApiSamples.DemoForms
             RequestBuilder
                 .Create(WebMethod.PUT, taskId.Url)
                 .SetContent(new { Properties = new { Estimate = "@D12h" } })
-                .Send(this, true, true, false);
+                .Send(this);
             HtmlBuilder.AddSpoiler("Task estimate value (GET '.../entities/task/<id>'):", ObjectItemValues(taskId.Url, "Estimate").ToString(), true, "mleft40 mtop20");
 
             HtmlBuilder.AddH("Set estimate as object { 'Value': 3, 'Kind': 'd' } - 3 days", 2);
             RequestBuilder
                 .Create(WebMethod.PUT, taskId.Url)
                 .SetContent(new { Properties = new { Estimate = new {Value=3, Kind="d"} } })
-                .Send(this, true, true, false);
+                .Send(this);
             HtmlBuilder.AddSpoiler("Task estimate value (GET '.../entities/task/<id>'):", ObjectItemValues(taskId.Url, "Estimate").ToString(), true, "mleft40 mtop20");
         }
         void button_SetReminder_Click()
@@ -137,13 +136,13 @@ namespace ApiSamples.DemoForms
                         BeforeEnd = new { Len = "@D1d", Users = new Guid[] { userId }, Type = "before", Text = "'reminder before due date' set via API" }
                     }
                 })
-                .Send(this, true, true, false);
+                .Send(this);
         }
 
         void button_SetRecurrency_Click()
         {
-            //see class RecurrenceXXX for xxx in DRecurrenceKind
-            RecurrenceWeekly recur = new RecurrenceWeekly(Guid.NewGuid(), RC.OccurrenceCount, 1, WD.WorkDays, 40, default(DateTime))
+            //see class RecurrenceXXX for xxx in DRecurrenceType
+            RecurrenceWeekly recur = new RecurrenceWeekly(Guid.NewGuid(), RC.OccurrenceCount, 1, WD.WorkDays, 40)
                 {
                     Start = DateTime.Now.AddDays(5)
                 };
@@ -158,14 +157,14 @@ namespace ApiSamples.DemoForms
                         EntityTemplate = new { Fields = new string[] { "Owner", "Estimate" } }
                     }
                 })
-                .Send(this, true, true, false);
+                .Send(this);
         }
 
         void button_DeleteTask_Click()
         {
             RequestBuilder
                 .Create(WebMethod.DELETE, taskId.Url)
-                .Send(this, true, true, false);
+                .Send(this);
             // Cleared only after the DELETE returns; the task's assignment went with it.
             this.taskId = null;
             this.assignmentId = null;

@@ -17,21 +17,21 @@ namespace ApiSamples.DemoForms
         public Form_GetMetadata()
         {
             this.InitializeComponent();
-            base.AddButton("Get the list of entities' names", b => b.Enabled = base.IsSessionOpen, new Action(this.button_MetadataEntities_Click));
-            base.AddButton("Get the list of all enums and their details", b => b.Enabled = base.IsSessionOpen, new Action(this.button_MetadataEnums_Click));
+            this.AddButton("Get the list of entities' names", b => b.Enabled = this.IsSessionOpen, this.button_MetadataEntities_Click);
+            this.AddButton("Get the list of all enums and their details", b => b.Enabled = this.IsSessionOpen, this.button_MetadataEnums_Click);
         }
 
         private void button_MetadataEntities_Click()
         {
-            // Empty argument array: the id is already interpolated, so no format arguments remain
-            // for RequestBuilder.
-            RequestBuilder.Create($"api/databases/{base.DatabaseInfo.Id}/metadata/entities", new object[0]).Send(this, true, true, false);
+            // No format arguments: the id is already interpolated, so RequestBuilder has nothing
+            // left to fill in.
+            RequestBuilder.Create($"api/databases/{this.DatabaseInfo.Id}/metadata/entities").Send(this);
         }
 
         public void button_MetadataEnums_Click()
         {
             // all=1 asks for every enum with its details, not just names.
-            RequestBuilder.Create($"api/databases/{base.DatabaseInfo.Id}/metadata/enums?all=1", new object[0]).Send(this, true, true, false);
+            RequestBuilder.Create($"api/databases/{this.DatabaseInfo.Id}/metadata/enums?all=1").Send(this);
         }
 
         protected override void Dispose(bool disposing)
@@ -48,14 +48,14 @@ namespace ApiSamples.DemoForms
             ((ISupportInitialize) this.splitContainer1).BeginInit();
             this.splitContainer1.Panel2.SuspendLayout();
             this.splitContainer1.SuspendLayout();
-            base.SuspendLayout();
-            base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
-            base.AutoScaleMode = AutoScaleMode.Font;
-            base.Name = "Form_ConDisc";
+            this.SuspendLayout();
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.Name = "Form_ConDisc";
             this.splitContainer1.Panel2.ResumeLayout(false);
             ((ISupportInitialize) this.splitContainer1).EndInit();
             this.splitContainer1.ResumeLayout(false);
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
     }
 }

@@ -17,7 +17,6 @@ namespace ApiSamples.DemoForms
     public class Form_Query : Form_BaseDatabaseDemo
     {
         public Form_Query()
-            : base()
         {
             InitializeComponent();
 
@@ -74,7 +73,7 @@ namespace ApiSamples.DemoForms
             // attn: query "grouped" records via API assumes the use of grouping functions like 'count' in fields
             RequestBuilder
                 .Create("api/databases/{0}/entities/users/query?fields=cnt:count();city:asc;fldr:folder.name&filter=[city] is not null", DatabaseInfo.Id)
-                .Send(this, true, true, false);
+                .Send(this);
         }
 
 
@@ -92,7 +91,7 @@ namespace ApiSamples.DemoForms
 
             RequestBuilder
                 .Create("api/databases/{0}/entities/task/query?fields=name;parent:parent.name&filter=[name] like '%111'&KeepTreeStructure=1", DatabaseInfo.Id)
-                .Send(this, true, true, false);
+                .Send(this);
 
         }
 
@@ -109,7 +108,7 @@ namespace ApiSamples.DemoForms
 
             RequestBuilder
                 .Create("api/databases/{0}/entities/task/query?fields=name;estimate&filter=[estimate] < '@d12h'", DatabaseInfo.Id)
-                .Send(this, true, true, false);
+                .Send(this);
         }
 
         /// <summary>
@@ -124,13 +123,11 @@ namespace ApiSamples.DemoForms
             HtmlBuilder.AddSpoiler("Kind name values",
                 "None\r\nLastYear\r\nLastQuarter\r\nLastMonth\r\nLastWeek\r\nLast30\r\nLast14\r\nLast7\r\nLast3\r\nYesterday\r\n" +
                 "Last6h\r\nLast3h\r\nLast1h\r\nToday\r\nNow\r\nThisWeek\r\nThisMonth\r\nThisQuarter\r\nThisYear\r\n" +
-                "Next1h\r\nNext3h\r\nNext6h\r\nTomorrow\r\nNextWeek\r\nNextMonth\r\nNextQuarter\r\nNextYear\r\n",
-                false, null
-            );
+                "Next1h\r\nNext3h\r\nNext6h\r\nTomorrow\r\nNextWeek\r\nNextMonth\r\nNextQuarter\r\nNextYear\r\n");
 
             RequestBuilder
                 .Create("api/databases/{0}/entities/task/query?fields=name;duedate&filter=[duedate] = '@rlast6h'", DatabaseInfo.Id)
-                .Send(this, true, true, false);
+                .Send(this);
         }
     }
 }

@@ -21,20 +21,20 @@ namespace ApiSamples.Forms
         public StartForm()
         {
             this.InitializeComponent();
-            // Hex values are layout sizes in pixels; SetOwnerSize lets the container grow the
+            // The numbers are layout sizes in pixels; SetOwnerSize lets the container grow the
             // form's height to fit its buttons while keeping the width.
-            this.buttonContainer = new ButtonContainer(this, 0x29, new System.Drawing.Size(12, 12), 0x2a, System.Drawing.ContentAlignment.MiddleLeft, 12);
-            this.buttonContainer.SetOwnerSize = i => base.ClientSize = new System.Drawing.Size(base.ClientSize.Width, i);
-            this.buttonContainer.AddButton("How to connect, authenticate and disconnect", null, new Action<Button>(this.StartSample), typeof(Form_ConDisc), Resources.connection);
-            this.buttonContainer.AddButton("How to get metadata", null, new Action<Button>(this.StartSample), typeof(Form_GetMetadata), Resources.metadata1);
-            this.buttonContainer.AddButton("How to get entities data", null, new Action<Button>(this.StartSample), typeof(Form_GetEntities), Resources.entities);
-            this.buttonContainer.AddButton("How to create, null, edit and delete entity within a single request", null, new Action<Button>(this.StartSample), typeof(Form_CreateEditEntity_1step), Resources.entities);
-            this.buttonContainer.AddButton("How to create and edit entity within multiple requests", null, new Action<Button>(this.StartSample), typeof(Form_CreateEditEntity_EditMode), Resources.entities);
-            this.buttonContainer.AddButton("How to get data with selected fields", null, new Action<Button>(this.StartSample), typeof(Form_Query), Resources.entities);
-            this.buttonContainer.AddButton("How to get and edit notifications", null, new Action<Button>(this.StartSample), typeof(Form_Notifications), Resources.notification);
-            this.buttonContainer.AddButton("How to get analytics data", null, new Action<Button>(this.StartSample), typeof(Form_OLAP), Resources.olap);
-            this.buttonContainer.AddButton("How to make full text search query", null, new Action<Button>(this.StartSample), typeof(Form_FullTextSearch), Resources.search);
-            this.buttonContainer.AddButton("How to manage jobs", null, new Action<Button>(this.StartSample), typeof(Form_Jobs), Resources.job);
+            this.buttonContainer = new ButtonContainer(this, 41, new System.Drawing.Size(12, 12), 42, System.Drawing.ContentAlignment.MiddleLeft, 12);
+            this.buttonContainer.SetOwnerSize = i => this.ClientSize = new System.Drawing.Size(this.ClientSize.Width, i);
+            this.buttonContainer.AddButton("How to connect, authenticate and disconnect", null, this.StartSample, typeof(Form_ConDisc), Resources.connection);
+            this.buttonContainer.AddButton("How to get metadata", null, this.StartSample, typeof(Form_GetMetadata), Resources.metadata1);
+            this.buttonContainer.AddButton("How to get entities data", null, this.StartSample, typeof(Form_GetEntities), Resources.entities);
+            this.buttonContainer.AddButton("How to create, null, edit and delete entity within a single request", null, this.StartSample, typeof(Form_CreateEditEntity_1step), Resources.entities);
+            this.buttonContainer.AddButton("How to create and edit entity within multiple requests", null, this.StartSample, typeof(Form_CreateEditEntity_EditMode), Resources.entities);
+            this.buttonContainer.AddButton("How to get data with selected fields", null, this.StartSample, typeof(Form_Query), Resources.entities);
+            this.buttonContainer.AddButton("How to get and edit notifications", null, this.StartSample, typeof(Form_Notifications), Resources.notification);
+            this.buttonContainer.AddButton("How to get analytics data", null, this.StartSample, typeof(Form_OLAP), Resources.olap);
+            this.buttonContainer.AddButton("How to make full text search query", null, this.StartSample, typeof(Form_FullTextSearch), Resources.search);
+            this.buttonContainer.AddButton("How to manage jobs", null, this.StartSample, typeof(Form_Jobs), Resources.job);
         }
 
         protected override void Dispose(bool disposing)
@@ -50,31 +50,31 @@ namespace ApiSamples.Forms
         {
             this.label1 = new Label();
             this.textBox1 = new TextBox();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.label1.AutoSize = true;
             this.label1.Location = new System.Drawing.Point(12, 20);
             this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(0x4e, 13);
+            this.label1.Size = new System.Drawing.Size(78, 13);
             this.label1.TabIndex = 4;
             this.label1.Text = "Server address";
             this.textBox1.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.textBox1.DataBindings.Add(new Binding("Text", Settings.Default, "BaseAddress", true, DataSourceUpdateMode.OnPropertyChanged));
-            this.textBox1.Location = new System.Drawing.Point(0x60, 0x11);
+            this.textBox1.Location = new System.Drawing.Point(96, 17);
             this.textBox1.Name = "textBox1";
-            this.textBox1.Size = new System.Drawing.Size(0x1d3, 20);
+            this.textBox1.Size = new System.Drawing.Size(467, 20);
             this.textBox1.TabIndex = 3;
             this.textBox1.Text = Settings.Default.BaseAddress;
-            base.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
-            base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new System.Drawing.Size(0x23f, 670);
-            base.Controls.Add(this.label1);
-            base.Controls.Add(this.textBox1);
-            base.FormBorderStyle = FormBorderStyle.FixedSingle;
-            base.MaximizeBox = false;
-            base.Name = "StartForm";
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(575, 670);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.textBox1);
+            this.FormBorderStyle = FormBorderStyle.FixedSingle;
+            this.MaximizeBox = false;
+            this.Name = "StartForm";
             this.Text = "Contents";
-            base.ResumeLayout(false);
-            base.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace ApiSamples.Forms
         /// </summary>
         private void StartSample(Button button)
         {
-            base.Hide();
+            this.Hide();
             try
             {
                 try
@@ -106,7 +106,7 @@ namespace ApiSamples.Forms
             }
             finally
             {
-                base.Show();
+                this.Show();
             }
         }
     }
