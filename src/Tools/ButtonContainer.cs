@@ -62,7 +62,7 @@ namespace ApiSamples.Tools
         {
             var button = new Button();
             button.TextAlign = this.textAlignment;
-            button.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right));
+            button.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             // Each button sits one row below the last: row n is at top + margins.Height + n *
             // (buttonSize + margins.Height / 2), e.g. 10 + 8 + 2 * (30 + 4) = 86.
             button.Location = new Point(margins.Width, top + margins.Height + buttons.Count * (buttonSize + (margins.Height >> 1)));

@@ -234,7 +234,7 @@ namespace ApiSamples.Tools
         catch (Exception ex)
         {
           // Errors from task.Result arrive as AggregateException.
-          var a = (ex as AggregateException);
+          var a = ex as AggregateException;
           if (a != null)
             ex = a.InnerException;
 
