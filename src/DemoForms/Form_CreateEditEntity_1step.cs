@@ -58,7 +58,7 @@ namespace ApiSamples.DemoForms
                 .GetAs<Entity<JObject>>();
 
             HtmlBuilder.AddH("Get task assignments data", 4, "mtop20");
-            var assignmentdata = RequestBuilder
+            var assignmentData = RequestBuilder
                 .Create(taskId.Url+ "/assignments")
                 .Send(this)
                 .GetAsJson();
