@@ -2,7 +2,6 @@ namespace ApiSamples.DemoForms
 {
     using ApiSamples.Forms;
     using ApiSamples.Tools;
-    using System;
     using System.ComponentModel;
     using System.Windows.Forms;
 
